@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using BibWormNG.DefaultUI;
 using System.Windows.Forms;
+using BibWormNG.APILibrary;
 
 namespace BibWormNG.DefaultUI
 {

@@ -635,7 +635,7 @@ namespace BibWormNG.DefaultUI
 			{
 				Bookcard card = (Bookcard) this._displayingItems[e.Index];
 				
-				SettingsProvider setProvider = (BibWormNG.APILibrary.SettingsProvider) Global.GlobalSettingsProvider;
+				SettingsProvider setProvider = (SettingsProvider) Global.GlobalSettingsProvider;
 
 				// Rounded rectangle
 				Rectangle ur = new Rectangle(e.Bounds.X,e.Bounds.Y,10,10);

@@ -10,6 +10,7 @@ using System.Web;
 
 using BibWormNG.APILibrary;
 using BibWormNG.DALayer;
+using Binding = BibWormNG.APILibrary.Binding;
 
 namespace BibWormNG
 {
