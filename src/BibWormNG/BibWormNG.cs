@@ -77,7 +77,7 @@ namespace BibWormNG.DefaultUI
             {
                 Personcard c = _items[e.Index];
                 CalculateLayout(false);
-                Sort();
+                ApplyLimits();
             }
         }
 
@@ -710,7 +710,7 @@ namespace BibWormNG.DefaultUI
         }
         private int IndexFromPoint(System.Drawing.Point point)
         {
-            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 3) / Convert.ToDouble(_cardHeight + 6)));
+            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 2 * this._padding - this.bookcardPanelToolStrip.Height) / Convert.ToDouble(_cardHeight + 6)));
             int targetRow = this.TopRow + relativeY;
             int targetCol = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble(_cardWidth + 6)));
             int result = targetRow * this._cardsPerRow + targetCol;
@@ -728,7 +728,7 @@ namespace BibWormNG.DefaultUI
         {
             _bulkInsert = false;
             this.CalculateLayout(false);
-            this.Sort();
+            this.ApplyLimits();
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)
