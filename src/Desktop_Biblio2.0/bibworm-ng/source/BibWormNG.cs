@@ -136,7 +136,7 @@ namespace BibWormNG
 				iterator2 = myNav.Select("/bibworm/categories/category[@name=\"" + name +"\"]/bookcard-settings/label4"); iterator2.MoveNext();
 				string bcl4 = iterator2.Current.Value;
 				
-				cat.BookcardLabel1 = "Author(s):"; cat.BookcardLabel2 = "Title:"; cat.BookcardLabel3 = "Address:"; cat.BookcardLabel4 = "Year:";
+				cat.BookcardLabel1 = bcl1; cat.BookcardLabel2 = bcl2; cat.BookcardLabel3 = bcl3; cat.BookcardLabel4 = bcl4;
 				
 				this._myCategories.Add(cat);			
 			}
