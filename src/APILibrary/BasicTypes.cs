@@ -146,6 +146,10 @@ namespace BibWormNG.APILibrary
     [Serializable]
     public class ContextCollection : BasicTypeCollection<Context, BasicType, ContextCollection>
     {
+        /// <summary>Takes null too: a bookcard's window of two contexts holds null where its item has fewer.</summary>
+        protected override void OnValidate(object value)
+        {
+        }
     }
 
     [Serializable]

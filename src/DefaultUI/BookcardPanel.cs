@@ -670,6 +670,16 @@ namespace BibWormNG.DefaultUI
 				Rectangle titleRect = new Rectangle(abstractRect.X,abstractRect.Y + bibRect.Height + _padding,abstractRect.Width,2*categoryRect2.Height);
 				Rectangle yearRect = new Rectangle(categoryRect3.X + categoryRect3.Width + _padding,categoryRect3.Y,abstractRect.Width,categoryRect3.Height);
 
+				// context area: two contexts at the lower right, over the title and year rows, arrows in a column at its right
+				Rectangle contextRect = new Rectangle(e.Bounds.X + e.Bounds.Width - 100 - _padding,titleRect.Y,100,yearRect.Y + yearRect.Height - titleRect.Y);
+				Rectangle upRect = new Rectangle(contextRect.X + contextRect.Width - 12,contextRect.Y,12,contextRect.Height / 2);
+				Rectangle downRect = new Rectangle(upRect.X,upRect.Y + upRect.Height,upRect.Width,contextRect.Height - upRect.Height);
+				card.ContextRect = contextRect;
+				card.UpRect = upRect;
+				card.DownRect = downRect;
+				titleRect.Width = contextRect.X - titleRect.X;
+				yearRect.Width = contextRect.X - yearRect.X;
+
 				e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
 			
 				StringFormat centerFormat = new StringFormat();
@@ -774,6 +784,29 @@ namespace BibWormNG.DefaultUI
 					e.Graphics.DrawString(citationTitle,this.Font,new SolidBrush(this.ForeColor),titleRect,leftFormat);
 					e.Graphics.DrawString(card.BibliographicalItem.Year,this.Font,new SolidBrush(this.ForeColor),yearRect,leftFormat);
 				}
+
+				Color contextColor = this.ForeColor;
+				if (card.Selected)
+				{
+					contextColor = Color.White;
+				}
+				e.Graphics.DrawRectangle(new Pen(contextColor,1f),contextRect.X,contextRect.Y,contextRect.Width - 1,contextRect.Height - 1);
+				e.Graphics.DrawLine(new Pen(contextColor,1f),upRect.X,upRect.Y,downRect.X,downRect.Y + downRect.Height - 1);
+				StringFormat contextFormat = new StringFormat(StringFormatFlags.NoWrap);
+				contextFormat.Trimming = StringTrimming.EllipsisCharacter;
+				ContextCollection shownContexts = card.Contexts.Current;
+				for (int c = 0; c < 2; c++)
+				{
+					if (shownContexts[c] != null)
+					{
+						e.Graphics.DrawString(shownContexts[c].Name,this.Font,new SolidBrush(contextColor),
+							new Rectangle(contextRect.X + 2,contextRect.Y + 2 + c * upRect.Height,contextRect.Width - upRect.Width - 4,upRect.Height - 2),contextFormat);
+					}
+				}
+				e.Graphics.FillPolygon(new SolidBrush(contextColor),new Point[] {new Point(upRect.X + 2,upRect.Y + upRect.Height - 6),
+					new Point(upRect.X + upRect.Width - 2,upRect.Y + upRect.Height - 6),new Point(upRect.X + upRect.Width / 2,upRect.Y + 6)});
+				e.Graphics.FillPolygon(new SolidBrush(contextColor),new Point[] {new Point(downRect.X + 2,downRect.Y + 6),
+					new Point(downRect.X + downRect.Width - 2,downRect.Y + 6),new Point(downRect.X + downRect.Width / 2,downRect.Y + downRect.Height - 6)});
 
 				if (card.BibliographicalItem.Image != null)
 				{
