@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Drawing;
+using System.Runtime.Serialization;
 
 namespace BibWormNG.APILibrary
 {
@@ -29,7 +31,7 @@ namespace BibWormNG.APILibrary
     /// An item of the bibliography: fixed literature or an unfixed citation.
     /// </summary>
     [Serializable]
-    public class BibliographicalItem
+    public class BibliographicalItem : IObjectReference
     {
         public enum ItemType
         {
@@ -52,6 +54,10 @@ namespace BibWormNG.APILibrary
         protected ContextCollection _contexts = new ContextCollection();
         protected Publication _titlePublication;
         protected Publication _publication;
+
+        // the items of this process that were serialized (put on the clipboard), by their token
+        private static Hashtable _serializedItems = Hashtable.Synchronized(new Hashtable());
+        protected string _token;
 
         #endregion
 
@@ -95,6 +101,30 @@ namespace BibWormNG.APILibrary
                     return "";
                 return _publication.Title;
             }
+        }
+
+        #endregion
+
+        #region serialization
+
+        [OnSerializing]
+        private void RegisterSerialized(StreamingContext context)
+        {
+            if (_token == null)
+                _token = Guid.NewGuid().ToString();
+            _serializedItems[_token] = this;
+        }
+
+        /// <summary>
+        /// Deserialized in the process that serialized it (the clipboard serializes what it holds),
+        /// an item is the very item it was.
+        /// </summary>
+        public object GetRealObject(StreamingContext context)
+        {
+            object item = _serializedItems[_token];
+            if (item == null)
+                return this;
+            return item;
         }
 
         #endregion
