@@ -21,6 +21,7 @@ namespace BibWormNG.Tests
             Assert.Equal("A whole book", book.Description);
             Assert.True(book.DisplayTitle);
             Assert.False(book.DisplayURL);
+            Assert.Equal("By: Called: Place: When:", book.BookcardLabel1 + " " + book.BookcardLabel2 + " " + book.BookcardLabel3 + " " + book.BookcardLabel4);
             Assert.Equal("boards", settings.GetBinding("Hardcover").Description);
             Assert.Equal("large", settings.GetFormat("Quarto").Description);
             Assert.Equal("German", settings.GetLanguage("de").Name);
