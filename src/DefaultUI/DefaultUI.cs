@@ -35,6 +35,7 @@ namespace BibWormNG.DefaultUI
 
             BookcardPanel bookcardPanel = new BookcardPanel();
             bookcardPanel.Dock = DockStyle.Fill;
+            bookcardPanel.AllowDrop = true;
             bookcardPanel.SettingsProvider = Global.GlobalSettingsProvider;
             bookcardPanel.BeginInsert();
             foreach (BibliographicalItem item in _database.Items)
