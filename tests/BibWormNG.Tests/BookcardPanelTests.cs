@@ -146,6 +146,21 @@ namespace BibWormNG.Tests
         }
 
         [Fact]
+        public void DraggingOverThePanelLinksItemsAndFilesOnACardOnly()
+        {
+            BibliographicalItem item = Cards.Item("A", "X", "1", Fixed, true);
+            TestBookcardPanel panel = Cards.Panel(item);
+            Point onCard = panel.PointToScreen(Cards.BookcardPoint(0));
+            Point beside = panel.PointToScreen(new Point(630, 40));
+            DataObject files = new DataObject(DataFormats.FileDrop, new string[] { "/tmp/a.pdf" });
+
+            Assert.Equal(DragDropEffects.Link, panel.EffectOfDragOver(new DataObject(item), beside));
+            Assert.Equal(DragDropEffects.Link, panel.EffectOfDragOver(files, onCard));
+            Assert.Equal(DragDropEffects.None, panel.EffectOfDragOver(files, beside));
+            Assert.Equal(DragDropEffects.None, panel.EffectOfDragOver(new DataObject(DataFormats.Text, "A"), onCard));
+        }
+
+        [Fact]
         public void EndInsertShowsEveryCardAddedAfterBeginInsert()
         {
             TestBookcardPanel panel = new TestBookcardPanel();

@@ -23,6 +23,14 @@ namespace BibWormNG.Tests
         {
             OnKeyUp(new KeyEventArgs(keys));
         }
+
+        /// <summary>The effect that dragging data over the screen point gets.</summary>
+        public DragDropEffects EffectOfDragOver(IDataObject data, Point screenPoint)
+        {
+            DragEventArgs drag = new DragEventArgs(data, 0, screenPoint.X, screenPoint.Y, DragDropEffects.All, DragDropEffects.None);
+            OnDragOver(drag);
+            return drag.Effect;
+        }
     }
 
     /// <summary>A PersoncardPanel that the tests click.</summary>
