@@ -67,11 +67,6 @@ namespace BibWormNG.APILibrary
         }
 
         #endregion
-
-        public override string ToString()
-        {
-            return _name;
-        }
     }
 
     /// <summary>

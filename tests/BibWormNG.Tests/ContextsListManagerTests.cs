@@ -17,7 +17,10 @@ namespace BibWormNG.Tests
 
         private static string Names(ContextCollection shown)
         {
-            return shown[0] + "|" + shown[1];
+            string names = shown[0].Name + "|";
+            if (shown[1] != null)
+                names += shown[1].Name;
+            return names;
         }
 
         [Fact]
