@@ -34,7 +34,12 @@ namespace BibWormNG.DefaultUI
         #endregion
         #region Designervariablen
         private System.Windows.Forms.ToolStrip bookcardPanelToolStrip;
-        private System.Windows.Forms.ToolStripButton limitsButton;
+        private System.Windows.Forms.ToolStripDropDownButton limitsButton;
+        private System.Windows.Forms.ToolStripMenuItem limitToNone;
+        private System.Windows.Forms.ToolStripMenuItem limitToAuthors;
+        private System.Windows.Forms.ToolStripMenuItem limitToEditors;
+        private System.Windows.Forms.ToolStripMenuItem limitToPerformers;
+        private System.Windows.Forms.ToolStripMenuItem limitToContacts;
         private VScrollBar vScrollBar;
         private System.ComponentModel.IContainer components = null;
         #endregion
@@ -814,7 +819,12 @@ namespace BibWormNG.DefaultUI
             this.sortByName = new System.Windows.Forms.ToolStripMenuItem();
             this.sortByBirth = new System.Windows.Forms.ToolStripMenuItem();
             this.sortByDeath = new System.Windows.Forms.ToolStripMenuItem();
-            this.limitsButton = new System.Windows.Forms.ToolStripButton();
+            this.limitsButton = new System.Windows.Forms.ToolStripDropDownButton();
+            this.limitToNone = new System.Windows.Forms.ToolStripMenuItem();
+            this.limitToAuthors = new System.Windows.Forms.ToolStripMenuItem();
+            this.limitToEditors = new System.Windows.Forms.ToolStripMenuItem();
+            this.limitToPerformers = new System.Windows.Forms.ToolStripMenuItem();
+            this.limitToContacts = new System.Windows.Forms.ToolStripMenuItem();
             this.vScrollBar = new System.Windows.Forms.VScrollBar();
             this.bookcardPanelToolStrip.SuspendLayout();
             this.SuspendLayout();
@@ -874,11 +884,54 @@ namespace BibWormNG.DefaultUI
             // limitsButton
             // 
             this.limitsButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.limitsButton.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.limitToNone,
+            this.limitToAuthors,
+            this.limitToEditors,
+            this.limitToPerformers,
+            this.limitToContacts});
             this.limitsButton.Image = ((System.Drawing.Image)(resources.GetObject("limitsButton.Image")));
             this.limitsButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.limitsButton.Name = "limitsButton";
             this.limitsButton.Size = new System.Drawing.Size(37, 22);
             this.limitsButton.Text = "&Limits";
+            // 
+            // limitToNone
+            // 
+            this.limitToNone.Checked = true;
+            this.limitToNone.CheckState = System.Windows.Forms.CheckState.Checked;
+            this.limitToNone.Name = "limitToNone";
+            this.limitToNone.Size = new System.Drawing.Size(166, 22);
+            this.limitToNone.Text = "&none";
+            this.limitToNone.Click += new System.EventHandler(this.limitTo_Click);
+            // 
+            // limitToAuthors
+            // 
+            this.limitToAuthors.Name = "limitToAuthors";
+            this.limitToAuthors.Size = new System.Drawing.Size(166, 22);
+            this.limitToAuthors.Text = "&authors";
+            this.limitToAuthors.Click += new System.EventHandler(this.limitTo_Click);
+            // 
+            // limitToEditors
+            // 
+            this.limitToEditors.Name = "limitToEditors";
+            this.limitToEditors.Size = new System.Drawing.Size(166, 22);
+            this.limitToEditors.Text = "&editors";
+            this.limitToEditors.Click += new System.EventHandler(this.limitTo_Click);
+            // 
+            // limitToPerformers
+            // 
+            this.limitToPerformers.Name = "limitToPerformers";
+            this.limitToPerformers.Size = new System.Drawing.Size(166, 22);
+            this.limitToPerformers.Text = "&performers";
+            this.limitToPerformers.Click += new System.EventHandler(this.limitTo_Click);
+            // 
+            // limitToContacts
+            // 
+            this.limitToContacts.Name = "limitToContacts";
+            this.limitToContacts.Size = new System.Drawing.Size(166, 22);
+            this.limitToContacts.Text = "&contacts";
+            this.limitToContacts.Click += new System.EventHandler(this.limitTo_Click);
             // 
             // vScrollBar
             // 
@@ -936,6 +989,12 @@ namespace BibWormNG.DefaultUI
             this.SortMode = SortModes.ByYearOfDeath;
             this.sortByName.Checked = false;
             this.sortByBirth.Checked = false;
+        }
+
+        private void limitTo_Click(object sender, EventArgs e) {
+            this.RoleLimits = (BibWormNG.APILibrary.PersonCollection.RequiredPersonRole) this.limitsButton.DropDownItems.IndexOf((System.Windows.Forms.ToolStripItem) sender);
+            foreach (System.Windows.Forms.ToolStripMenuItem limit in this.limitsButton.DropDownItems)
+                limit.Checked = limit == sender;
         }
     }
 }

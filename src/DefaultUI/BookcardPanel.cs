@@ -39,7 +39,12 @@ namespace BibWormNG.DefaultUI
 		
 		private IContainer components;
 		private ToolStrip bookcardPanelToolStrip;
-		private ToolStripButton limitsButton;
+		private ToolStripDropDownButton limitsButton;
+		private ToolStripMenuItem limitToNone;
+		private ToolStripMenuItem limitToFixed;
+		private ToolStripMenuItem limitToUnfixed;
+		private ToolStripMenuItem limitToFixedPrimary;
+		private ToolStripMenuItem limitToFixedSecondary;
 
 		// the database this BookcardPanel is visualizing 
 		protected BookcardCollection _items;
@@ -1165,6 +1170,13 @@ namespace BibWormNG.DefaultUI
 			sortByTitle.Checked = false;
 		}
 
+		private void limitTo_Click(object sender, EventArgs e)
+		{
+			this.TypeLimit = (BibliographicalItemTypeLimits) limitsButton.DropDownItems.IndexOf((ToolStripItem) sender);
+			foreach (ToolStripMenuItem limit in limitsButton.DropDownItems)
+				limit.Checked = limit == sender;
+		}
+
 		protected override void Dispose( bool disposing )
 		{
           if( disposing )
@@ -1187,7 +1199,12 @@ namespace BibWormNG.DefaultUI
 	          this.sortByAuthor = new ToolStripMenuItem();
 	          this.sortByTitle = new ToolStripMenuItem();
 	          this.sortByYear = new ToolStripMenuItem();
-	          this.limitsButton = new ToolStripButton();
+	          this.limitsButton = new ToolStripDropDownButton();
+	          this.limitToNone = new ToolStripMenuItem();
+	          this.limitToFixed = new ToolStripMenuItem();
+	          this.limitToUnfixed = new ToolStripMenuItem();
+	          this.limitToFixedPrimary = new ToolStripMenuItem();
+	          this.limitToFixedSecondary = new ToolStripMenuItem();
 	          this.vScrollBar = new VScrollBar();
 	          this.bookcardPanelToolStrip.SuspendLayout();
 	          this.SuspendLayout();
@@ -1243,11 +1260,49 @@ namespace BibWormNG.DefaultUI
 	          //limitsButton
 	          //            
 	          this.limitsButton.DisplayStyle = ToolStripItemDisplayStyle.Text;
+	          this.limitsButton.DropDownItems.AddRange(new ToolStripItem[] {this.limitToNone, this.limitToFixed, this.limitToUnfixed, this.limitToFixedPrimary, this.limitToFixedSecondary});
 	          this.limitsButton.Image = ((Image) (resources.GetObject("limitsButton.Image")));
 	          this.limitsButton.ImageTransparentColor = Color.Magenta;
 	          this.limitsButton.Name = "limitsButton";
 	          this.limitsButton.Size = new Size(37, 22);
 	          this.limitsButton.Text = "&Limits";
+	          //            
+	          //limitToNone
+	          //            
+	          this.limitToNone.Checked = true;
+	          this.limitToNone.CheckState = CheckState.Checked;
+	          this.limitToNone.Name = "limitToNone";
+	          this.limitToNone.Size = new Size(200, 22);
+	          this.limitToNone.Text = "&none";
+	          this.limitToNone.Click += new EventHandler(this.limitTo_Click);
+	          //            
+	          //limitToFixed
+	          //            
+	          this.limitToFixed.Name = "limitToFixed";
+	          this.limitToFixed.Size = new Size(200, 22);
+	          this.limitToFixed.Text = "&fixed literature";
+	          this.limitToFixed.Click += new EventHandler(this.limitTo_Click);
+	          //            
+	          //limitToUnfixed
+	          //            
+	          this.limitToUnfixed.Name = "limitToUnfixed";
+	          this.limitToUnfixed.Size = new Size(200, 22);
+	          this.limitToUnfixed.Text = "&unfixed citations";
+	          this.limitToUnfixed.Click += new EventHandler(this.limitTo_Click);
+	          //            
+	          //limitToFixedPrimary
+	          //            
+	          this.limitToFixedPrimary.Name = "limitToFixedPrimary";
+	          this.limitToFixedPrimary.Size = new Size(200, 22);
+	          this.limitToFixedPrimary.Text = "fixed &primary literature";
+	          this.limitToFixedPrimary.Click += new EventHandler(this.limitTo_Click);
+	          //            
+	          //limitToFixedSecondary
+	          //            
+	          this.limitToFixedSecondary.Name = "limitToFixedSecondary";
+	          this.limitToFixedSecondary.Size = new Size(200, 22);
+	          this.limitToFixedSecondary.Text = "fixed &secondary literature";
+	          this.limitToFixedSecondary.Click += new EventHandler(this.limitTo_Click);
 	          //            
 	          //vScrollBar
 	          //            
