@@ -59,15 +59,15 @@ namespace BibWormNG.Tests
             TestBookcardPanel panel = Cards.Panel(Cards.Item("Primary", "A", "1", Fixed, true),
                 Cards.Item("Secondary", "B", "2", Fixed, false), Cards.Item("Citation", "C", "3", Unfixed, false));
 
-            panel.TypeLimit = BookcardPanel.BibliographicalItemTypeLimits.FixedAll;
+            Cards.LimitTo(panel, "&fixed literature");
             Assert.Equal("Primary Secondary", Cards.Shown(panel));
-            panel.TypeLimit = BookcardPanel.BibliographicalItemTypeLimits.UnfixedAll;
+            Cards.LimitTo(panel, "&unfixed citations");
             Assert.Equal("Citation", Cards.Shown(panel));
-            panel.TypeLimit = BookcardPanel.BibliographicalItemTypeLimits.FixedPrimary;
+            Cards.LimitTo(panel, "fixed &primary literature");
             Assert.Equal("Primary", Cards.Shown(panel));
-            panel.TypeLimit = BookcardPanel.BibliographicalItemTypeLimits.FixedSecondary;
+            Cards.LimitTo(panel, "fixed &secondary literature");
             Assert.Equal("Secondary", Cards.Shown(panel));
-            panel.TypeLimit = BookcardPanel.BibliographicalItemTypeLimits.None;
+            Cards.LimitTo(panel, "&none");
             Assert.Equal("Primary Secondary Citation", Cards.Shown(panel));
         }
 

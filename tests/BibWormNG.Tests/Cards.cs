@@ -134,12 +134,23 @@ namespace BibWormNG.Tests
         /// <summary>Clicks the entry of the panel's Sort menu that has this text.</summary>
         public static void SortBy(Control panel, string text)
         {
+            Choose(panel, 0, text);
+        }
+
+        /// <summary>Clicks the entry of the panel's Limits menu that has this text.</summary>
+        public static void LimitTo(Control panel, string text)
+        {
+            Choose(panel, 1, text);
+        }
+
+        private static void Choose(Control panel, int button, string text)
+        {
             foreach (Control control in panel.Controls)
             {
                 if (control is ToolStrip)
                 {
-                    ToolStripDropDownButton sort = (ToolStripDropDownButton)((ToolStrip)control).Items[0];
-                    foreach (ToolStripItem entry in sort.DropDownItems)
+                    ToolStripDropDownButton menu = (ToolStripDropDownButton)((ToolStrip)control).Items[button];
+                    foreach (ToolStripItem entry in menu.DropDownItems)
                     {
                         if (entry.Text == text)
                             entry.PerformClick();

@@ -31,15 +31,15 @@ namespace BibWormNG.Tests
                 Cards.Person("Performer", "", "", false, false, true, false),
                 Cards.Person("Contact", "", "", true, false, false, true));
 
-            panel.RoleLimits = PersonCollection.RequiredPersonRole.rpAuthor;
+            Cards.LimitTo(panel, "&authors");
             Assert.Equal("Author Contact", Cards.Shown(panel));
-            panel.RoleLimits = PersonCollection.RequiredPersonRole.rpEditor;
+            Cards.LimitTo(panel, "&editors");
             Assert.Equal("Editor", Cards.Shown(panel));
-            panel.RoleLimits = PersonCollection.RequiredPersonRole.rpPerformer;
+            Cards.LimitTo(panel, "&performers");
             Assert.Equal("Performer", Cards.Shown(panel));
-            panel.RoleLimits = PersonCollection.RequiredPersonRole.rpContact;
+            Cards.LimitTo(panel, "&contacts");
             Assert.Equal("Contact", Cards.Shown(panel));
-            panel.RoleLimits = PersonCollection.RequiredPersonRole.rpNone;
+            Cards.LimitTo(panel, "&none");
             Assert.Equal("Author Contact Editor Performer", Cards.Shown(panel));
         }
 
