@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using Mono.Data.Sqlite;
 
+// Mono's Windows Forms and GDI+ are not thread-safe: run the test classes one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BibWormNG.Tests
 {
     /// <summary>Writes the folders, configs and databases that the tests run the program on.</summary>
