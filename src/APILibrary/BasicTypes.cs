@@ -122,7 +122,7 @@ namespace BibWormNG.APILibrary
         {
             for (int i = 0; i < List.Count; i++)
             {
-                if (((TBase)List[i]).Key == key)
+                if (List[i] != null && ((TBase)List[i]).Key == key)
                     return i;
             }
             return -1;

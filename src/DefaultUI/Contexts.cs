@@ -126,7 +126,7 @@ namespace BibWormNG.DefaultUI
 
                 if (_topIndex >= _contexts.Count || _topIndex + 1 >= _contexts.Count)
                 {
-                    _topIndex = _contexts.Count - 2;
+                    _topIndex = Math.Max(_contexts.Count - 2, 0);
                 }
                 
                 _currentContexts.Add(_contexts[_topIndex]);

@@ -43,6 +43,8 @@ namespace BibWormNG.Tests
 
             Assert.Equal("a|", Names(manager.Current));
             Assert.Null(manager.Current[1]);
+            Assert.Equal("a|", Names(manager.Down()));
+            Assert.Equal(-1, manager.Current.IndexOf("b"));
         }
 
         [Fact]
