@@ -592,7 +592,7 @@ namespace BibWormNG.DefaultUI
 
             _cardsPerRow = Convert.ToInt32(Math.Floor(Convert.ToDouble(clientWidth) / Convert.ToDouble(widthOfColumn)));
             _displayedRowsCount = Convert.ToInt32(Math.Floor(Convert.ToDouble(clientHeight) / Convert.ToDouble(heightOfRow)));
-            _bottomRow = _displayedRowsCount;
+            _bottomRow = _topRow + _displayedRowsCount;
 			if((this._items != null) && (_cardsPerRow > 0))
 			{
 				_totalRows = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(this._items.Count) / Convert.ToDouble(_cardsPerRow)));
@@ -643,10 +643,10 @@ namespace BibWormNG.DefaultUI
 
             // Mousebutton
             int i = this.IndexFromPoint(e.Location);
-            if (e.Button == System.Windows.Forms.MouseButtons.Left && i > -1 && i < _displayingItems.Count && e.Clicks == 0) 
+            if (e.Button == System.Windows.Forms.MouseButtons.Left && i > -1 && i < _displayingItems.Count && e.Clicks == 1) 
             {
-
-                this.DoDragDrop((Bookcard)_displayingItems[i], System.Windows.Forms.DragDropEffects.Link);
+                this.OnMouseClick(e);
+                this.DoDragDrop((Personcard)_displayingItems[i], System.Windows.Forms.DragDropEffects.Link);
             }
             else
             {
@@ -706,6 +706,7 @@ namespace BibWormNG.DefaultUI
                     ((Personcard)_displayingItems[_selectedIndex]).Selected = false;
                 }
                 _selectedIndex = value;
+                _selectedCard = value > -1 ? (Personcard)_displayingItems[value] : null;
                 if (_selectedIndex > -1)
                 {
                     ((Personcard)_displayingItems[_selectedIndex]).Selected = true;

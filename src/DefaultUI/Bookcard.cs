@@ -192,8 +192,8 @@ namespace BibWormNG.DefaultUI
         {
             if (destType == typeof(InstanceDescriptor))
             {
-                ConstructorInfo ci = typeof(Bookcard).GetConstructor(Type.EmptyTypes);
-                return new InstanceDescriptor(ci, null, false);
+                ConstructorInfo ci = typeof(Bookcard).GetConstructor(new Type[] { typeof(BibliographicalItem) });
+                return new InstanceDescriptor(ci, new object[] { ((Bookcard) value).BibliographicalItem }, true);
             }
 
             return base.ConvertTo(context, culture, value, destType);
@@ -300,9 +300,9 @@ namespace BibWormNG.DefaultUI
             }
         }
 
-        protected override void OnClear()
+        protected override void OnClearComplete()
         {
-            base.OnClear();
+            base.OnClearComplete();
             _idIndexList.Clear();
             if (CardsClearedEvent != null)
             {

@@ -157,6 +157,7 @@ namespace BibWormNG.DefaultUI
 					((Bookcard) _displayingItems[_selectedIndex]).Selected = false;
 				}
 				_selectedIndex = value;
+				_selectedCard = value > -1 ? (Bookcard) _displayingItems[value] : null;
 				if (value > -1)
 				{
 					((Bookcard) _displayingItems[_selectedIndex]).Selected = true;
@@ -838,7 +839,7 @@ namespace BibWormNG.DefaultUI
 			
 			_cardsPerRow = Convert.ToInt32(Math.Floor(Convert.ToDouble(totalWidth) / Convert.ToDouble(horzRange)));
 			_displayedRowsCount = Convert.ToInt32(Math.Floor(Convert.ToDouble(totalHeight) / Convert.ToDouble(vertRange)));
-			_bottomRow = this._displayedRowsCount;
+			_bottomRow = this._topRow + this._displayedRowsCount;
 			if (this._items != null)
 			{
 				if (_cardsPerRow > 0  )
@@ -1053,7 +1054,7 @@ namespace BibWormNG.DefaultUI
 			int visibleIndex = _topRow + row;
 			int column = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble((this._cardWidth + 2 * this._padding))));
 			int index = visibleIndex * this._cardsPerRow + column;
-			if (index > this._items.Count || column >= this._cardsPerRow || row >= this._displayedRowsCount) 
+			if (index >= this._displayingItems.Count || column >= this._cardsPerRow || row >= this._displayedRowsCount) 
 			{
 				index = -1;
 			}
@@ -1184,6 +1185,7 @@ namespace BibWormNG.DefaultUI
               if ( components != null)
                   components.Dispose();
           }
+          base.Dispose( disposing );
 		}
 
 		#region Component Designer generated code

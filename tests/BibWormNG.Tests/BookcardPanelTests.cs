@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Windows.Forms;
 using BibWormNG.APILibrary;
@@ -12,17 +14,12 @@ namespace BibWormNG.Tests
         private const BibliographicalItem.ItemType Fixed = BibliographicalItem.ItemType.FixedLiterature;
         private const BibliographicalItem.ItemType Unfixed = BibliographicalItem.ItemType.UnfixedCitation;
 
-        private static void Draw(Control panel)
-        {
-            panel.DrawToBitmap(new Bitmap(panel.Width, panel.Height), new Rectangle(0, 0, panel.Width, panel.Height));
-        }
-
         [Fact]
         public void DrawingSetsTheContextAreaOfEachShownCard()
         {
             TestBookcardPanel panel = Cards.Panel(Cards.Item("Faust", "Goethe", "1808", Fixed, true, "Drama"),
                 Cards.Item("Tell", "Schiller", "1804", Fixed, true));
-            Draw(panel);
+            Cards.Draw(panel);
 
             for (int i = 0; i < 2; i++)
             {
@@ -36,6 +33,38 @@ namespace BibWormNG.Tests
                 Assert.Equal(card.ContextRect.Bottom, card.DownRect.Bottom);
                 Assert.Equal(card.UpRect.X, card.DownRect.X);
             }
+
+            panel.Dispose();
+            Assert.True(panel.IsDisposed);
+        }
+
+        [Fact]
+        public void ScrolledDownTheShownRowsAreDrawnAfterACardIsAdded()
+        {
+            TestBookcardPanel panel = new TestBookcardPanel();
+            for (int i = 0; i < 12; i++)
+                panel.Items.Add(new Bookcard(Cards.Item("T" + i, "X", "1", Fixed, true)));
+            Cards.ScrollTo(panel, 3);
+            panel.Items.Add(new Bookcard(Cards.Item("T12", "X", "1", Fixed, true)));
+            Cards.Draw(panel);
+
+            int drawn = 0;
+            foreach (Bookcard card in panel.Items)
+            {
+                if (card.ContextRect != Rectangle.Empty)
+                    drawn++;
+            }
+            Assert.Equal(6, drawn);
+        }
+
+        [Fact]
+        public void TheDesignerRebuildsABookcardOnItsItem()
+        {
+            BibliographicalItem item = Cards.Item("A", "X", "1", Fixed, true);
+            TypeConverter converter = (TypeConverter)Activator.CreateInstance(typeof(Bookcard).Assembly.GetType("BibWormNG.DefaultUI.BookCardConverter"));
+
+            InstanceDescriptor descriptor = (InstanceDescriptor)converter.ConvertTo(new Bookcard(item), typeof(InstanceDescriptor));
+            Assert.Same(item, ((Bookcard)descriptor.Invoke()).BibliographicalItem);
         }
 
         [Fact]
@@ -93,6 +122,9 @@ namespace BibWormNG.Tests
             Assert.Equal(-1, panel.SelectedIndex);
             Assert.Null(panel.SelectedItem);
             Assert.Equal(2, _selectionChanges);
+
+            panel.SelectedIndex = 0;
+            Assert.Same(panel.Items[0], panel.SelectedItem);
         }
 
         private SelectedContextChangedEventArgs _contextChange;
@@ -108,7 +140,7 @@ namespace BibWormNG.Tests
             TestBookcardPanel panel = Cards.Panel(Cards.Item("A", "X", "1", Fixed, true),
                 Cards.Item("B", "Y", "2", Fixed, true, "Drama", "Exile", "Modernism"));
             panel.SelectedContextChanged += new BookcardPanel.SelectedContextChangedEventHandler(RememberContextChange);
-            Draw(panel);
+            Cards.Draw(panel);
             Bookcard card = panel.Items[1];
             Rectangle names = card.ContextRect;
 
@@ -157,6 +189,7 @@ namespace BibWormNG.Tests
             Assert.Equal(DragDropEffects.Link, panel.EffectOfDragOver(new DataObject(item), beside));
             Assert.Equal(DragDropEffects.Link, panel.EffectOfDragOver(files, onCard));
             Assert.Equal(DragDropEffects.None, panel.EffectOfDragOver(files, beside));
+            Assert.Equal(DragDropEffects.None, panel.EffectOfDragOver(files, panel.PointToScreen(Cards.BookcardPoint(1))));
             Assert.Equal(DragDropEffects.None, panel.EffectOfDragOver(new DataObject(DataFormats.Text, "A"), onCard));
         }
 
@@ -168,11 +201,16 @@ namespace BibWormNG.Tests
             panel.Items.Add(new Bookcard(Cards.Item("A", "X", "1", Fixed, true)));
             panel.Items.Add(new Bookcard(Cards.Item("B", "Y", "2", Fixed, true)));
             panel.Items.Add(new Bookcard(Cards.Item("C", "Z", "3", Unfixed, true)));
-            Draw(panel);
+            Cards.Draw(panel);
             Assert.Equal(Rectangle.Empty, panel.Items[0].ContextRect);
 
             panel.EndInsert();
             Assert.Equal("A B C", Cards.Shown(panel));
+
+            int countSeen = -1;
+            panel.Items.CardsCleared += delegate(object sender, EventArgs e) { countSeen = panel.Items.Count; };
+            panel.Items.Clear();
+            Assert.Equal(0, countSeen);
         }
     }
 }

@@ -131,6 +131,24 @@ namespace BibWormNG.Tests
             return shown.Trim();
         }
 
+        /// <summary>Draws the panel as the screen would, into the returned bitmap.</summary>
+        public static Bitmap Draw(Control panel)
+        {
+            Bitmap bitmap = new Bitmap(panel.Width, panel.Height);
+            panel.DrawToBitmap(bitmap, new Rectangle(0, 0, panel.Width, panel.Height));
+            return bitmap;
+        }
+
+        /// <summary>Moves the panel's scroll bar so that row is the top row shown.</summary>
+        public static void ScrollTo(Control panel, int row)
+        {
+            foreach (Control control in panel.Controls)
+            {
+                if (control is VScrollBar)
+                    ((VScrollBar)control).Value = row;
+            }
+        }
+
         /// <summary>Clicks the entry of the panel's Sort menu that has this text.</summary>
         public static void SortBy(Control panel, string text)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using BibWormNG.APILibrary;
 using BibWormNG.DefaultUI;
 using Xunit;
@@ -63,6 +64,23 @@ namespace BibWormNG.Tests
             Assert.Equal("A", panel.SelectedItem.Person.Surname);
             Assert.True(panel.SelectedItem.Selected);
             Assert.Equal(1, _selectionChanges);
+
+            panel.SelectedIndex = 1;
+            Assert.Equal("B", panel.SelectedItem.Person.Surname);
+        }
+
+        [Fact]
+        public void ScrolledDownTheShownRowsAreDrawnAfterACardIsAdded()
+        {
+            TestPersoncardPanel panel = new TestPersoncardPanel();
+            for (int i = 0; i < 10; i++)
+                panel.Items.Add(new Personcard(Cards.Person("P" + i, "", "", true, false, false, false)));
+            Cards.ScrollTo(panel, 4);
+            panel.Items.Add(new Personcard(Cards.Person("P10", "", "", true, false, false, false)));
+
+            Bitmap bitmap = Cards.Draw(panel);
+            int y = Cards.PersoncardPoint(4).Y;
+            Assert.NotEqual(bitmap.GetPixel(175, y), bitmap.GetPixel(20, y));
         }
 
         [Fact]
