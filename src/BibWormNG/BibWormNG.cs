@@ -546,29 +546,40 @@ namespace BibWormNG.DefaultUI
                 if (p.Selected)
                 {
                     e.DrawFocusRectangle();
-                    e.Graphics.FillPath(new System.Drawing.Drawing2D.LinearGradientBrush(e.Bounds, System.Drawing.Color.FromArgb(255, 211, 212, 255), System.Drawing.Color.FromArgb(255, 132, 135, 248), 225f), borderPath);
+                    System.Drawing.Drawing2D.LinearGradientBrush fill = new System.Drawing.Drawing2D.LinearGradientBrush(e.Bounds, System.Drawing.Color.FromArgb(255, 211, 212, 255), System.Drawing.Color.FromArgb(255, 132, 135, 248), 225f);
+                    e.Graphics.FillPath(fill, borderPath);
+                    fill.Dispose();
                 }
                 else
                 {
-                    e.Graphics.FillPath(new System.Drawing.Drawing2D.LinearGradientBrush(e.Bounds, Color.LemonChiffon, Color.FromArgb(255, 255, 251, 140), 225f), borderPath);
+                    System.Drawing.Drawing2D.LinearGradientBrush fill = new System.Drawing.Drawing2D.LinearGradientBrush(e.Bounds, Color.LemonChiffon, Color.FromArgb(255, 255, 251, 140), 225f);
+                    e.Graphics.FillPath(fill, borderPath);
+                    fill.Dispose();
                 }
                 
                 if (p.IsAuthor)
-                    e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Pink),1.0f), rcAuthorTypeAuthor );
+                    e.Graphics.DrawRectangle(Pens.Pink, rcAuthorTypeAuthor );
                 if (p.IsEditor)
-                    e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Red), 1.0f), rcAuthorTypeEditor);
+                    e.Graphics.DrawRectangle(Pens.Red, rcAuthorTypeEditor);
                 if (p.IsPerformer)
-                    e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Blue), 1.0f), rcAuthorTypePerformer);
+                    e.Graphics.DrawRectangle(Pens.Blue, rcAuthorTypePerformer);
                 if (p.IsContact)
-                    e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Turquoise), 1.0f), rcAuthorTypeContact);
+                    e.Graphics.DrawRectangle(Pens.Turquoise, rcAuthorTypeContact);
 
                 // Hauptzeilentext                              
-                e.Graphics.DrawString(p.Person.ToString(), f, new SolidBrush((p.Selected?Color.White:this.ForeColor)), rcDummy, sf2);
+                SolidBrush textBrush = new SolidBrush((p.Selected?Color.White:this.ForeColor));
+                e.Graphics.DrawString(p.Person.ToString(), f, textBrush, rcDummy, sf2);
               
                 if (p.Person.Photo != null)
                 {
                     e.Graphics.DrawImage(p.Person.Photo, rcPhoto);
                 }
+
+                borderPath.Dispose();
+                sf.Dispose();
+                sf2.Dispose();
+                f.Dispose();
+                textBrush.Dispose();
             }
         }
         #endregion

@@ -697,6 +697,7 @@ namespace BibWormNG.DefaultUI
 				rightFormat.LineAlignment = StringAlignment.Near;
 
 				Font BoldFont = new Font(this.Font.FontFamily,this.Font.Size,FontStyle.Bold);
+				Font noticeFont = new Font(this.Font.FontFamily,9,FontStyle.Bold);
 
 				StringFormat leftFormat = new StringFormat();
 				leftFormat.Alignment = StringAlignment.Near;
@@ -705,27 +706,28 @@ namespace BibWormNG.DefaultUI
 				if (card.Selected)
 				{
 					e.DrawFocusRectangle();
-					e.Graphics.FillPath(new LinearGradientBrush(e.Bounds,System.Drawing.Color.FromArgb(255, 211, 212, 255),System.Drawing.Color.FromArgb(255, 132, 135, 248),225),p);
+					LinearGradientBrush fill = new LinearGradientBrush(e.Bounds,System.Drawing.Color.FromArgb(255, 211, 212, 255),System.Drawing.Color.FromArgb(255, 132, 135, 248),225);
+					e.Graphics.FillPath(fill,p);
 					SolidBrush b = new SolidBrush(Color.White);
 
 					if (card.BibliographicalItem.IsPrimaryLiterature)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Pink),1f),firstDashRect);
+						e.Graphics.DrawRectangle(Pens.Pink,firstDashRect);
 					}
 					if (card.BibliographicalItem.IsOnLoan)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Red),1f),secondDashRect);
+						e.Graphics.DrawRectangle(Pens.Red,secondDashRect);
 						e.Graphics.DrawString("return by " 
-							+ DateTime.Now.Date.ToLongDateString(),new Font(this.Font.FontFamily,9,FontStyle.Bold),
-							new SolidBrush(Color.Red),returnNoticeRect,centerFormat);
+							+ DateTime.Now.Date.ToLongDateString(),noticeFont,
+							Brushes.Red,returnNoticeRect,centerFormat);
 					}
 					if (card.BibliographicalItem.IsMine)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Blue),1f),thirdDashRect);
+						e.Graphics.DrawRectangle(Pens.Blue,thirdDashRect);
 					}
 					if (card.BibliographicalItem.IsLentOut)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Turquoise),1f),fourthDashRect);
+						e.Graphics.DrawRectangle(Pens.Turquoise,fourthDashRect);
 					}
 
 					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel1,BoldFont,b,categoryRect1,rightFormat);
@@ -743,38 +745,42 @@ namespace BibWormNG.DefaultUI
 					}
 					e.Graphics.DrawString(citationTitle,this.Font,b,titleRect,leftFormat);
 					e.Graphics.DrawString(card.BibliographicalItem.Year,this.Font,b,yearRect,leftFormat);
+					fill.Dispose();
+					b.Dispose();
 				}					
 				else
 				{
-					e.Graphics.FillPath(new LinearGradientBrush(e.Bounds,System.Drawing.Color.LemonChiffon,System.Drawing.Color.FromArgb(255, 255, 251, 140),225),p);
+					LinearGradientBrush fill = new LinearGradientBrush(e.Bounds,System.Drawing.Color.LemonChiffon,System.Drawing.Color.FromArgb(255, 255, 251, 140),225);
+					e.Graphics.FillPath(fill,p);
+					SolidBrush b = new SolidBrush(this.ForeColor);
 
 					if (card.BibliographicalItem.IsPrimaryLiterature)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Pink),1f),firstDashRect);
+						e.Graphics.DrawRectangle(Pens.Pink,firstDashRect);
 					}
 					if (card.BibliographicalItem.IsOnLoan)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Red),1f),secondDashRect);
+						e.Graphics.DrawRectangle(Pens.Red,secondDashRect);
 						e.Graphics.DrawString("return by " 
-							+ DateTime.Now.Date.ToLongDateString(),new Font(this.Font.FontFamily,9,FontStyle.Bold),
-							new SolidBrush(Color.Red),returnNoticeRect,centerFormat);
+							+ DateTime.Now.Date.ToLongDateString(),noticeFont,
+							Brushes.Red,returnNoticeRect,centerFormat);
 					}
 					if (card.BibliographicalItem.IsMine)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Blue),1f),thirdDashRect);
+						e.Graphics.DrawRectangle(Pens.Blue,thirdDashRect);
 					}
 					if (card.BibliographicalItem.IsLentOut)
 					{
-						e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Turquoise),1f),fourthDashRect);
+						e.Graphics.DrawRectangle(Pens.Turquoise,fourthDashRect);
 					}
 
-					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel1,BoldFont,new SolidBrush(this.ForeColor),
+					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel1,BoldFont,b,
 						categoryRect1,rightFormat);
-					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel2,BoldFont,new SolidBrush(this.ForeColor),
+					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel2,BoldFont,b,
 						categoryRect2,rightFormat);
-					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel4,BoldFont,new SolidBrush(this.ForeColor),
+					e.Graphics.DrawString(card.BibliographicalItem.Category.BookcardLabel4,BoldFont,b,
 						categoryRect3,rightFormat);
-					e.Graphics.DrawString(card.BibliographicalItem.Authors.ToString(),this.Font,new SolidBrush(this.ForeColor),
+					e.Graphics.DrawString(card.BibliographicalItem.Authors.ToString(),this.Font,b,
 						bibRect,leftFormat);
 					string citationTitle = "";
 					if (card.BibliographicalItem.TitlePublication != null)
@@ -787,8 +793,10 @@ namespace BibWormNG.DefaultUI
 					}
 
 					// texts 
-					e.Graphics.DrawString(citationTitle,this.Font,new SolidBrush(this.ForeColor),titleRect,leftFormat);
-					e.Graphics.DrawString(card.BibliographicalItem.Year,this.Font,new SolidBrush(this.ForeColor),yearRect,leftFormat);
+					e.Graphics.DrawString(citationTitle,this.Font,b,titleRect,leftFormat);
+					e.Graphics.DrawString(card.BibliographicalItem.Year,this.Font,b,yearRect,leftFormat);
+					fill.Dispose();
+					b.Dispose();
 				}
 
 				Color contextColor = this.ForeColor;
@@ -796,8 +804,10 @@ namespace BibWormNG.DefaultUI
 				{
 					contextColor = Color.White;
 				}
-				e.Graphics.DrawRectangle(new Pen(contextColor,1f),contextRect.X,contextRect.Y,contextRect.Width - 1,contextRect.Height - 1);
-				e.Graphics.DrawLine(new Pen(contextColor,1f),upRect.X,upRect.Y,downRect.X,downRect.Y + downRect.Height - 1);
+				Pen contextPen = new Pen(contextColor,1f);
+				SolidBrush contextBrush = new SolidBrush(contextColor);
+				e.Graphics.DrawRectangle(contextPen,contextRect.X,contextRect.Y,contextRect.Width - 1,contextRect.Height - 1);
+				e.Graphics.DrawLine(contextPen,upRect.X,upRect.Y,downRect.X,downRect.Y + downRect.Height - 1);
 				StringFormat contextFormat = new StringFormat(StringFormatFlags.NoWrap);
 				contextFormat.Trimming = StringTrimming.EllipsisCharacter;
 				ContextCollection shownContexts = card.Contexts.Current;
@@ -805,19 +815,29 @@ namespace BibWormNG.DefaultUI
 				{
 					if (shownContexts[c] != null)
 					{
-						e.Graphics.DrawString(shownContexts[c].Name,this.Font,new SolidBrush(contextColor),
+						e.Graphics.DrawString(shownContexts[c].Name,this.Font,contextBrush,
 							new Rectangle(contextRect.X + 2,contextRect.Y + 2 + c * upRect.Height,contextRect.Width - upRect.Width - 4,upRect.Height - 2),contextFormat);
 					}
 				}
-				e.Graphics.FillPolygon(new SolidBrush(contextColor),new Point[] {new Point(upRect.X + 2,upRect.Y + upRect.Height - 6),
+				e.Graphics.FillPolygon(contextBrush,new Point[] {new Point(upRect.X + 2,upRect.Y + upRect.Height - 6),
 					new Point(upRect.X + upRect.Width - 2,upRect.Y + upRect.Height - 6),new Point(upRect.X + upRect.Width / 2,upRect.Y + 6)});
-				e.Graphics.FillPolygon(new SolidBrush(contextColor),new Point[] {new Point(downRect.X + 2,downRect.Y + 6),
+				e.Graphics.FillPolygon(contextBrush,new Point[] {new Point(downRect.X + 2,downRect.Y + 6),
 					new Point(downRect.X + downRect.Width - 2,downRect.Y + 6),new Point(downRect.X + downRect.Width / 2,downRect.Y + downRect.Height - 6)});
 
 				if (card.BibliographicalItem.Image != null)
 				{
 					e.Graphics.DrawImage(card.BibliographicalItem.Image,imageRect);
 				}
+
+				p.Dispose();
+				BoldFont.Dispose();
+				noticeFont.Dispose();
+				centerFormat.Dispose();
+				rightFormat.Dispose();
+				leftFormat.Dispose();
+				contextFormat.Dispose();
+				contextPen.Dispose();
+				contextBrush.Dispose();
 			}
 		}
 
