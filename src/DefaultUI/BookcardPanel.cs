@@ -225,7 +225,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)<0 && i < right)
 				{					
 					i++;
@@ -250,7 +249,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)>0 && j > left)
 				{					
 					j--;
@@ -315,7 +313,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)<0 && i < right)
 				{					
 					i++;
@@ -340,7 +337,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)>0 && j > left)
 				{					
 					j--;
@@ -405,7 +401,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)<0 && i < right)
 				{					
 					i++;
@@ -430,7 +425,6 @@ namespace BibWormNG.DefaultUI
 				{
 					comp = comp + "b";
 				}
-				string.Compare(comp,test,false,CultureInfo.CurrentCulture);
 				while (string.Compare(comp, test, false,CultureInfo.CurrentCulture)>0 && j > left)
 				{					
 					j--;

@@ -143,7 +143,6 @@ namespace BibWormNG.DefaultUI
                         current += "9999";
                     else
                         current += currentCard.Person.Died;
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                         
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) >= 0)
                         break;
@@ -163,7 +162,6 @@ namespace BibWormNG.DefaultUI
                         current += "9999";
                     else
                         current += currentCard.Person.Died;
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                     
                     
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) <= 0)
@@ -222,7 +220,6 @@ namespace BibWormNG.DefaultUI
                     else
                         current += currentCard.Person.Born;
                     
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) >= 0)
                         break;
                     l++;
@@ -242,7 +239,6 @@ namespace BibWormNG.DefaultUI
                     else
                         current += currentCard.Person.Born;
 
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                     
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) <= 0)
                         break;
@@ -295,7 +291,6 @@ namespace BibWormNG.DefaultUI
                     else
                         current += currentCard.Person.Died;
                   
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) >= 0)
                         break;
                     l++;
@@ -315,7 +310,6 @@ namespace BibWormNG.DefaultUI
                     else
                         current += currentCard.Person.Died;
 
-                    string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture);
                     if (string.Compare(current, pivot, false, System.Globalization.CultureInfo.CurrentCulture) <= 0)
                         break;
                     r--;
