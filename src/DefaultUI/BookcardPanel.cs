@@ -136,7 +136,6 @@ namespace BibWormNG.DefaultUI
 			// Recalc
 			if (!this._bulkInsert) 
 			{
-				Bookcard newCard = this.Items[e.Index];
 				this.CalculateLayout(false);
 				this.ApplyLimits();
 				
@@ -635,8 +634,6 @@ namespace BibWormNG.DefaultUI
 			{
 				Bookcard card = (Bookcard) this._displayingItems[e.Index];
 				
-				SettingsProvider setProvider = (SettingsProvider) Global.GlobalSettingsProvider;
-
 				// Rounded rectangle
 				Rectangle ur = new Rectangle(e.Bounds.X,e.Bounds.Y,10,10);
 				Rectangle ul = new Rectangle(e.Bounds.X + e.Bounds.Width - 10,e.Bounds.Y,10,10);
@@ -949,7 +946,7 @@ namespace BibWormNG.DefaultUI
 									if (e.Y <= card.ContextRect.Y + card.ContextRect.Height / 2)
 									{
 										// Top
-										card.Contexts.SelectedContext = ((BasicTypeCollection<Context, BasicType, ContextCollection>) card.Contexts.Current)[0];
+										card.Contexts.SelectedContext = card.Contexts.Current[0];
 										SelectedContextChangedEventArgs selectedArgs = new SelectedContextChangedEventArgs(index, card.Contexts.SelectedIndex, card.Contexts.SelectedContext);
 										this.OnSelectedContextChanged(selectedArgs);
 										topContextClicked = true;
@@ -960,7 +957,7 @@ namespace BibWormNG.DefaultUI
 									if (e.Y <= card.ContextRect.Y + card.ContextRect.Height)
 									{
 										// Bottom
-										card.Contexts.SelectedContext = ((BasicTypeCollection<Context, BasicType, ContextCollection>) card.Contexts.Current)[1];
+										card.Contexts.SelectedContext = card.Contexts.Current[1];
 										
 										SelectedContextChangedEventArgs selectedArgs = new SelectedContextChangedEventArgs(index, card.Contexts.SelectedIndex, card.Contexts.SelectedContext);
 										this.OnSelectedContextChanged(selectedArgs);

@@ -80,7 +80,6 @@ namespace BibWormNG.DefaultUI
 
             if (!_bulkInsert)
             {
-                Personcard c = _items[e.Index];
                 CalculateLayout(false);
                 ApplyLimits();
             }
@@ -496,21 +495,12 @@ namespace BibWormNG.DefaultUI
             {
                 Personcard p = (Personcard)_displayingItems[e.Index];
 
-                SettingsProvider sp = (SettingsProvider)(object)Global.GlobalSettingsProvider;
-               
                 e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
-                Rectangle outerRoundedRectRule = e.Bounds;
-                Rectangle outerRoundedRectTopLeft = new Rectangle(outerRoundedRectRule.X, e.Bounds.Y, 10, 10);
-
-                outerRoundedRectRule = e.Bounds;
-                Rectangle outerRoundedRectTopRight = new Rectangle(outerRoundedRectRule.X + e.Bounds.Width - 10, e.Bounds.Y, 10, 10);
-
-                outerRoundedRectRule = e.Bounds;
-                Rectangle outerRoundedRectBottomRight = new Rectangle(outerRoundedRectRule.X + e.Bounds.Width - 10, e.Bounds.Y + e.Bounds.Height - 10, 10, 10);
-
-                outerRoundedRectRule = e.Bounds;
-                Rectangle outerRoundedRectBottomLeft = new Rectangle(outerRoundedRectRule.X, e.Bounds.Y + e.Bounds.Height - 10, 10, 10);
+                Rectangle outerRoundedRectTopLeft = new Rectangle(e.Bounds.X, e.Bounds.Y, 10, 10);
+                Rectangle outerRoundedRectTopRight = new Rectangle(e.Bounds.X + e.Bounds.Width - 10, e.Bounds.Y, 10, 10);
+                Rectangle outerRoundedRectBottomRight = new Rectangle(e.Bounds.X + e.Bounds.Width - 10, e.Bounds.Y + e.Bounds.Height - 10, 10, 10);
+                Rectangle outerRoundedRectBottomLeft = new Rectangle(e.Bounds.X, e.Bounds.Y + e.Bounds.Height - 10, 10, 10);
 
                 System.Drawing.Drawing2D.GraphicsPath borderPath = new System.Drawing.Drawing2D.GraphicsPath();
                 borderPath.AddArc(outerRoundedRectTopLeft, 180, 90);
@@ -518,8 +508,7 @@ namespace BibWormNG.DefaultUI
                 borderPath.AddArc(outerRoundedRectBottomRight, 0, 90);
                 borderPath.AddArc(outerRoundedRectBottomLeft, 90, 90);
                 borderPath.CloseFigure();
-                Rectangle rcActualController = e.Bounds;
-                Rectangle rcAuthorType = new Rectangle(rcActualController.X + this._padding, e.Bounds.Y+  this._padding, 86, e.Bounds.Height);
+                Rectangle rcAuthorType = new Rectangle(e.Bounds.X + this._padding, e.Bounds.Y+  this._padding, 86, e.Bounds.Height);
                 Rectangle rcAuthorTypeAuthor = new Rectangle(rcAuthorType.X, rcAuthorType.Y, 20, 20);
                 Rectangle rcAuthorTypeEditor = new Rectangle(rcAuthorTypeAuthor.X + 22, rcAuthorTypeAuthor.Y , 20, 20);
                 Rectangle rcAuthorTypePerformer = new Rectangle(rcAuthorTypeEditor.X + 22, rcAuthorTypeEditor.Y , 20, 20);

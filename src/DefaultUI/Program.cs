@@ -84,7 +84,7 @@ namespace BibWormNG
                                     }
                                     else
                                     {
-                                        ((IDisposable)myPlugin).Dispose();
+                                        myPlugin.Dispose();
                                     }
                                 }
                             }
@@ -113,7 +113,7 @@ namespace BibWormNG
                 myPlugin.Initialize(host);
             }
 
-            Application.Run((Form)(object)host.CreateMainWindow());
+            Application.Run((Form)host.CreateMainWindow());
 		}
 	}
 }
