@@ -635,15 +635,15 @@ namespace BibWormNG.DefaultUI
 				Bookcard card = (Bookcard) this._displayingItems[e.Index];
 				
 				// Rounded rectangle
-				Rectangle ur = new Rectangle(e.Bounds.X,e.Bounds.Y,10,10);
-				Rectangle ul = new Rectangle(e.Bounds.X + e.Bounds.Width - 10,e.Bounds.Y,10,10);
-				Rectangle ll = new Rectangle(e.Bounds.X + e.Bounds.Width - 10,e.Bounds.Y + e.Bounds.Height - 10,10,10);
-				Rectangle lr = new Rectangle(e.Bounds.X,e.Bounds.Y + e.Bounds.Height - 10,10,10);
+				Rectangle ul = new Rectangle(e.Bounds.X,e.Bounds.Y,10,10);
+				Rectangle ur = new Rectangle(e.Bounds.X + e.Bounds.Width - 10,e.Bounds.Y,10,10);
+				Rectangle lr = new Rectangle(e.Bounds.X + e.Bounds.Width - 10,e.Bounds.Y + e.Bounds.Height - 10,10,10);
+				Rectangle ll = new Rectangle(e.Bounds.X,e.Bounds.Y + e.Bounds.Height - 10,10,10);
 				GraphicsPath p = new GraphicsPath();
-				p.AddArc(ur,180,90);
-				p.AddArc(ul,270,90);
-				p.AddArc(ll,0,90);
-				p.AddArc(lr,90,90);
+				p.AddArc(ul,180,90);
+				p.AddArc(ur,270,90);
+				p.AddArc(lr,0,90);
+				p.AddArc(ll,90,90);
 				p.CloseFigure();
 
 				Rectangle cardRect = new Rectangle(e.Bounds.X + this._padding, 
@@ -1062,9 +1062,9 @@ namespace BibWormNG.DefaultUI
 		private int IndexFromPoint(Point point)
 		{
 			int row = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y -  2 * this._padding-bookcardPanelToolStrip.Height) / Convert.ToDouble((this._cardHeight + 2 * this._padding))));
-			int visibleIndex = _topRow + row;
+			int targetRow = _topRow + row;
 			int column = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble((this._cardWidth + 2 * this._padding))));
-			int index = visibleIndex * this._cardsPerRow + column;
+			int index = targetRow * this._cardsPerRow + column;
 			if (index >= this._displayingItems.Count || column >= this._cardsPerRow || row >= this._displayedRowsCount) 
 			{
 				index = -1;

@@ -33,7 +33,7 @@ namespace BibWormNG.DefaultUI
         private Personcard _selectedCard;
         #endregion
         #region Designervariablen
-        private System.Windows.Forms.ToolStrip bookcardPanelToolStrip;
+        private System.Windows.Forms.ToolStrip personcardPanelToolStrip;
         private System.Windows.Forms.ToolStripDropDownButton limitsButton;
         private System.Windows.Forms.ToolStripMenuItem limitToNone;
         private System.Windows.Forms.ToolStripMenuItem limitToAuthors;
@@ -430,7 +430,7 @@ namespace BibWormNG.DefaultUI
         {
             base.OnPaint(e);
             Rectangle rc = this.ClientRectangle;
-            rc = new Rectangle(rc.X + _padding, rc.Y + this.bookcardPanelToolStrip.Height + _padding, this._cardWidth, this._cardHeight);
+            rc = new Rectangle(rc.X + _padding, rc.Y + this.personcardPanelToolStrip.Height + _padding, this._cardWidth, this._cardHeight);
             int colCounter = 0;
             int rowCounter = 0;
             int topCard = _topRow * _cardsPerRow;
@@ -515,7 +515,7 @@ namespace BibWormNG.DefaultUI
                 Rectangle rcAuthorTypeContact = new Rectangle(rcAuthorTypePerformer.X + 22, rcAuthorTypeEditor.Y , 20, 20);
                 Rectangle rcText = new Rectangle(rcAuthorTypeContact.X + 22, rcAuthorTypeContact.Y, e.Bounds.Width - 88 - 6, 20);
                 Rectangle rcPhoto = new Rectangle(rcAuthorType.X, e.Bounds.Y + 20 + 2 * this._padding, 48, e.Bounds.Height - (20 + 2 * this._padding) - this._padding); 
-                Rectangle rcDummy = new Rectangle(rcPhoto.X + rcPhoto.Width + this._padding, rcPhoto.Y, e.Bounds.Width - 3 * this._padding - rcPhoto.Width , rcPhoto.Height ); 
+                Rectangle rcName = new Rectangle(rcPhoto.X + rcPhoto.Width + this._padding, rcPhoto.Y, e.Bounds.Width - 3 * this._padding - rcPhoto.Width , rcPhoto.Height ); 
 
                 StringFormat sf = new StringFormat();
                 sf.LineAlignment = StringAlignment.Center;
@@ -551,7 +551,7 @@ namespace BibWormNG.DefaultUI
 
                 // Hauptzeilentext                              
                 SolidBrush textBrush = new SolidBrush((p.Selected?Color.White:this.ForeColor));
-                e.Graphics.DrawString(p.Person.ToString(), f, textBrush, rcDummy, sf2);
+                e.Graphics.DrawString(p.Person.ToString(), f, textBrush, rcName, sf2);
               
                 if (p.Person.Photo != null)
                 {
@@ -710,7 +710,7 @@ namespace BibWormNG.DefaultUI
         }
         private int IndexFromPoint(System.Drawing.Point point)
         {
-            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 2 * this._padding - this.bookcardPanelToolStrip.Height) / Convert.ToDouble(_cardHeight + 6)));
+            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 2 * this._padding - this.personcardPanelToolStrip.Height) / Convert.ToDouble(_cardHeight + 6)));
             int targetRow = this.TopRow + relativeY;
             int targetCol = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble(_cardWidth + 6)));
             int result = targetRow * this._cardsPerRow + targetCol;
@@ -809,7 +809,7 @@ namespace BibWormNG.DefaultUI
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PersoncardPanel));
-            this.bookcardPanelToolStrip = new System.Windows.Forms.ToolStrip();
+            this.personcardPanelToolStrip = new System.Windows.Forms.ToolStrip();
             this.sortButton = new System.Windows.Forms.ToolStripDropDownButton();
             this.sortByName = new System.Windows.Forms.ToolStripMenuItem();
             this.sortByBirth = new System.Windows.Forms.ToolStripMenuItem();
@@ -821,21 +821,21 @@ namespace BibWormNG.DefaultUI
             this.limitToPerformers = new System.Windows.Forms.ToolStripMenuItem();
             this.limitToContacts = new System.Windows.Forms.ToolStripMenuItem();
             this.vScrollBar = new System.Windows.Forms.VScrollBar();
-            this.bookcardPanelToolStrip.SuspendLayout();
+            this.personcardPanelToolStrip.SuspendLayout();
             this.SuspendLayout();
             // 
-            // bookcardPanelToolStrip
+            // personcardPanelToolStrip
             // 
-            this.bookcardPanelToolStrip.AllowMerge = false;
-            this.bookcardPanelToolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
-            this.bookcardPanelToolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.personcardPanelToolStrip.AllowMerge = false;
+            this.personcardPanelToolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+            this.personcardPanelToolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.sortButton,
             this.limitsButton});
-            this.bookcardPanelToolStrip.Location = new System.Drawing.Point(0, 0);
-            this.bookcardPanelToolStrip.Name = "bookcardPanelToolStrip";
-            this.bookcardPanelToolStrip.Size = new System.Drawing.Size(439, 25);
-            this.bookcardPanelToolStrip.TabIndex = 1;
-            this.bookcardPanelToolStrip.Text = "toolStrip1";
+            this.personcardPanelToolStrip.Location = new System.Drawing.Point(0, 0);
+            this.personcardPanelToolStrip.Name = "personcardPanelToolStrip";
+            this.personcardPanelToolStrip.Size = new System.Drawing.Size(439, 25);
+            this.personcardPanelToolStrip.TabIndex = 1;
+            this.personcardPanelToolStrip.Text = "toolStrip1";
             // 
             // sortButton
             // 
@@ -942,13 +942,13 @@ namespace BibWormNG.DefaultUI
             this.AutoValidate = System.Windows.Forms.AutoValidate.Disable;
             this.BackColor = System.Drawing.SystemColors.Window;
             this.Controls.Add(this.vScrollBar);
-            this.Controls.Add(this.bookcardPanelToolStrip);
+            this.Controls.Add(this.personcardPanelToolStrip);
             this.DoubleBuffered = true;
             this.MinimumSize = new System.Drawing.Size(60, 100);
             this.Name = "PersoncardPanel";
             this.Size = new System.Drawing.Size(439, 330);
-            this.bookcardPanelToolStrip.ResumeLayout(false);
-            this.bookcardPanelToolStrip.PerformLayout();
+            this.personcardPanelToolStrip.ResumeLayout(false);
+            this.personcardPanelToolStrip.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
