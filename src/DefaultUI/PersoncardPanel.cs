@@ -710,9 +710,9 @@ namespace BibWormNG.DefaultUI
         }
         private int IndexFromPoint(System.Drawing.Point point)
         {
-            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 2 * this._padding - this.personcardPanelToolStrip.Height) / Convert.ToDouble(_cardHeight + 6)));
+            int relativeY = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.Y - 2 * this._padding - this.personcardPanelToolStrip.Height) / Convert.ToDouble(_cardHeight + 2 * this._padding)));
             int targetRow = this.TopRow + relativeY;
-            int targetCol = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble(_cardWidth + 6)));
+            int targetCol = Convert.ToInt32(Math.Floor(Convert.ToDouble(point.X) / Convert.ToDouble(_cardWidth + 2 * this._padding)));
             int result = targetRow * this._cardsPerRow + targetCol;
             if (result >= this._items.Count || targetCol >= this._cardsPerRow || relativeY >= this._displayedRowsCount || result >= _displayingItems.Count)
                 result = -1;
