@@ -10,7 +10,6 @@ using System.Globalization;
 using BibWormNG.APILibrary;
 using System.ComponentModel.Design.Serialization;
 using System.Resources;
-using System.Globalization;
 
 namespace BibWormNG.DefaultUI
 {

@@ -45,19 +45,16 @@ namespace BibWormNG
                 {
                     if (plugInFiles[i] != "")
                     {
-                        bool loaded = false;
-
                         // loading assemblies manually as LoadFrom causes binding problems
-                        Assembly tmp = Assembly.LoadFile(plugInFiles[i]);
-                        Type[] types = tmp.GetTypes();
+                        Assembly assembly = Assembly.LoadFile(plugInFiles[i]);
+                        Type[] types = assembly.GetTypes();
                         foreach (Type type in types)
                         {
                             //Load extensions
                             Type loadTypeUI = type.GetInterface(typeof(IUserInterface).ToString());
                             if (loadTypeUI != null && ui == null)
                             {
-                                ui = (IUserInterface)tmp.CreateInstance(type.FullName);
-                                loaded = true;
+                                ui = (IUserInterface)assembly.CreateInstance(type.FullName);
                             }
                             else
                             {
@@ -65,7 +62,7 @@ namespace BibWormNG
                                 
                                 if (loadTypePlugin != null)
                                 {
-                                    IPlugin myPlugin = (IPlugin)tmp.CreateInstance(type.FullName);
+                                    IPlugin myPlugin = (IPlugin)assembly.CreateInstance(type.FullName);
 
                                     bool platformMatch = false;
 
@@ -80,7 +77,6 @@ namespace BibWormNG
                                     if (platformMatch)
                                     {
                                         plugins.Add(myPlugin);
-                                        loaded = true;
                                     }
                                     else
                                     {
