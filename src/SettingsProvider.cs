@@ -69,7 +69,6 @@ namespace BibWormNG
 				XPathNavigator myNav = iterator.Current.Clone();
 				
 				XPathNodeIterator iterator2 = myNav.Select("/bibworm/categories/category[@name=\"" + name +"\"]/field");
-				SortedList fnames = new SortedList();
 				string fname;
 				while (iterator2.MoveNext())
 				{
